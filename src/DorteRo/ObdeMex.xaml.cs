@@ -249,11 +249,11 @@ namespace DorteRo
             // change GradientBrush
             if (m_bAnimationVisible) //= Recording
             {
-                ViewModel.GradientBrush = TelreNorViewModel.BRUSH_RECORDING;
+                ViewModel.GradientBrush = ObdeMexBarViewModel.BRUSH_RECORDING;
             }
             else //= TimeShift
             {
-                ViewModel.GradientBrush = TelreNorViewModel.BRUSH_TIMESHIFT;
+                ViewModel.GradientBrush = ObdeMexBarViewModel.BRUSH_TIMESHIFT;
             }
         }
 
