@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 
 namespace DorteRo
 {
@@ -13,16 +14,22 @@ namespace DorteRo
         [Conditional("TRACE"), Conditional("DEBUG")]
         public static void LogToFile(string strFilePath, string strMsg)
         {
+            lock (m_lock)
+            {
+                File.AppendAllText(strFilePath, strMsg + Environment.NewLine);
+            }
         }
 
         [Conditional("TRACE"), Conditional("DEBUG")]
         public static void Log(string msg, params object[] args)
         {
+            Trace.WriteLine(String.Format(msg, args));
         }
         
         [Conditional("TRACE"), Conditional("DEBUG")]
         public static void Log(object obj)
         {
+            Trace.WriteLine(obj);
         }
 
     }

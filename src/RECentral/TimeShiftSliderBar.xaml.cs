@@ -19,10 +19,9 @@ namespace RECentral
         public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(TimeSpan), typeof(TimeShiftSliderBar),
             new PropertyMetadata(default(TimeSpan), (o, a) =>
             {
-                // This callback writes the same value back through the property, which matches the
-                // current value, so it does not loop.
+                // Hands the new value to the view model that the bar draws from.
                 TimeShiftSliderBar ctrl = (TimeShiftSliderBar)o;
-                ctrl.Duration = (TimeSpan)a.NewValue;                
+                ctrl.ViewModel.Duration = (TimeSpan)a.NewValue;
             }));
         /// <summary>
         /// The Value 
@@ -40,6 +39,7 @@ namespace RECentral
             new PropertyMetadata(default(TimeSpan), (o, a) =>
             {
                 TimeShiftSliderBar ctrl = (TimeShiftSliderBar)o; 
+                ctrl.ViewModel.CurrentTimePosition = (TimeSpan)a.NewValue;
             }));
         /// <summary>
         /// The Value 
@@ -73,7 +73,7 @@ namespace RECentral
             new PropertyMetadata(default(TimeSpan), (o, a) =>
             {
                 TimeShiftSliderBar ctrl = (TimeShiftSliderBar)o;
-                ctrl.MaximalTime = (TimeSpan)a.NewValue;
+                ctrl.ViewModel.MaximumTime = (TimeSpan)a.NewValue;
             }));
         /// <summary>
         /// The Value 

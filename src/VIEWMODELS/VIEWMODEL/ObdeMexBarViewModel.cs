@@ -260,13 +260,9 @@ namespace VIEWMODELS.VIEWMODEL
                 if (m_bThumbHidden != value)
                 {
                     m_bThumbHidden = value;
-                    // Only hiding is pushed here. Clearing the flag does not raise a
-                    // ThumbVisibility notification, so the view updates only on its next
-                    // ValueRangeVisibility change.
-                    if (value)
-                    {
-                        ThumbVisibility = Visibility.Hidden;
-                    }
+                    // Both hiding and showing are pushed here, so the view re-reads
+                    // ThumbVisibility on every change of the flag.
+                    OnPropertyChanged("ThumbVisibility");
                     OnPropertyChanged("bThumbHidden");
                 }
             }
