@@ -141,6 +141,9 @@ namespace TelreNor
                                         if (ViewModel.ValueRangeVisibility == Visibility.Visible)
                                             return;
                                         ViewModel.dScrollLeftValue = ViewModel.dScrollMaximumLeft;
+                                        // The bar's Value follows dScrollLeftValue through its binding;
+                                        // scrolling moves the three views to it.
+                                        ScrollBar_Scroll(null, null);
                                     })
                                     , DispatcherPriority.Render);
                 ScrollBar_Scroll(null, null);
@@ -150,6 +153,7 @@ namespace TelreNor
                                         if (ViewModel.ValueRangeVisibility == Visibility.Visible)
                                             return;
                                         ViewModel.dScrollLeftValue = ViewModel.dScrollMaximumLeft;
+                                        ScrollBar_Scroll(null, null);
                                     })
                                     , DispatcherPriority.Render);
             }
