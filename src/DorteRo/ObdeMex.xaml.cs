@@ -123,11 +123,13 @@ namespace DorteRo
         private static PropertyChangedCallback DurationPropertyChangedCallback = (DependencyObject o, DependencyPropertyChangedEventArgs a) =>
         {
             ObdeMex slider = (ObdeMex)o;
+            slider.ViewModel.Duration = (TimeSpan)a.NewValue;
         };
 
         private static PropertyChangedCallback CurrentPositionPropertyChangedCallback = (DependencyObject o, DependencyPropertyChangedEventArgs a) =>
         {
             ObdeMex slider = (ObdeMex)o;
+            slider.ViewModel.CurrentTimePosition = (TimeSpan)a.NewValue;
         };
 
         private static PropertyChangedCallback RecordingPositionPropertyChangedCallback = (DependencyObject o, DependencyPropertyChangedEventArgs a) =>
