@@ -216,12 +216,14 @@ namespace DorteRo
 
         /// <summary>
         /// Starts the hover watcher before subscribing, so the first mouse move after loading
-        /// already finds the worker waiting; it is started only once per instance.
+        /// already finds the worker waiting; OnUnLoaded stops it, and the next load starts a new one.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             StartCheckThumbnailDisplayThread();
             
+            // Removed first, so a control that is loaded again does not subscribe twice.
+            ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
             ViewModel.PropertyChanged += ViewModel_PropertyChanged;
 
             // Arms the 200 ms timer that re-enables thumbnail position updates; the Unloaded
@@ -529,8 +531,8 @@ namespace DorteRo
             // preview window. This handler also runs for the preview window's MouseLeave, and
             // moving from the track into the window must keep it open. 33 matches the panel height
             // in XAML.
-            if (relatedPoint.X <= 0 || relatedPoint.X >= ThumbPanel.ActualWidth || relatedPoint.Y >= 33 ||
-                relatedWindowPoint.X <= 0 || relatedWindowPoint.X >= ThumbnailWindow.ActualWidth || relatedWindowPoint.Y <=0) 
+            if ((relatedPoint.X <= 0 || relatedPoint.X >= ThumbPanel.ActualWidth || relatedPoint.Y >= 33) &&
+                (relatedWindowPoint.X <= 0 || relatedWindowPoint.X >= ThumbnailWindow.ActualWidth || relatedWindowPoint.Y <=0)) 
             {
                 m_bMouseInside = false;
                 ViewModel.ThumbnailVisibility = Visibility.Hidden;
@@ -824,6 +826,8 @@ namespace DorteRo
         private void OnUnLoaded(object sender, RoutedEventArgs e)
         {
             FiredUpdateThumbWndContentTimer(false);
+            // The hover worker is stopped here and started again by OnLoaded.
+            StopCheckThumbnailDisplayThread();
         }
 
         #endregion

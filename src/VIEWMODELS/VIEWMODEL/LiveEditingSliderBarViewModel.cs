@@ -260,6 +260,9 @@ namespace VIEWMODELS.VIEWMODEL
                 m_Marks[0].PreviousBlock = null;
                 m_Marks[0].FilmBlockBackgroundVisibility = Visibility.Visible;
             }
+
+            // Only the live mark is left, so the background is shown again.
+            OnPropertyChanged("VideoBackgroundVisibility");
         }
     }
 }

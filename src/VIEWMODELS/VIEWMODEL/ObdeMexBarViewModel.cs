@@ -360,14 +360,8 @@ namespace VIEWMODELS.VIEWMODEL
 
                 OnPropertyChanged("RecordStartTime");
 
-                //NOTE: -for invoke getter function only.
-                if (!m_RecordStartTime.HasValue)
-                {
-                    return;
-                }
-
                 // Raising the notification makes the view read dColorMaskWidth, which is the start
-                // time converted to pixels.
+                // time converted to pixels, or 0 once the start time is cleared.
                 OnPropertyChanged("dColorMaskWidth");
             }
         }
