@@ -120,7 +120,7 @@ namespace DorteRo
             }
             set
             {
-                QualaRen.Log("+");
+                Logger.Log("+");
                 SetValue(ImageButton.NormalImageSourceProperty, value);
             }
         }

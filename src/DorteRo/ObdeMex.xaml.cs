@@ -365,7 +365,7 @@ namespace DorteRo
         #region Control Event
         private void ThumbPanel_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            QualaRen.Log("MouseDown, ButtonState={0}, ChangedButton={1}, ClickCount={2}", e.ButtonState, e.ChangedButton, e.ClickCount);
+            Logger.Log("MouseDown, ButtonState={0}, ChangedButton={1}, ClickCount={2}", e.ButtonState, e.ChangedButton, e.ClickCount);
             if (e.ButtonState == MouseButtonState.Pressed)
             {
                 if (e.ChangedButton == MouseButton.Left)
@@ -651,7 +651,7 @@ namespace DorteRo
 
                                 Dispatcher.BeginInvoke(showThumbnailPanel ?? (showThumbnailPanel = delegate
                                 {
-                                    QualaRen.Log("Stay more then 1 second. Show thumbnail.");
+                                    Logger.Log("Stay more then 1 second. Show thumbnail.");
                                     ViewModel.ThumbnailVisibility = Visibility.Visible;
 
                                     try
@@ -742,16 +742,16 @@ namespace DorteRo
         {
             Point relatedThumb = e.GetPosition(Thumb);
 
-            QualaRen.Log("relatedThumb={0}", relatedThumb);
+            Logger.Log("relatedThumb={0}", relatedThumb);
 
             if (relatedThumb.X >= 0 && relatedThumb.X < Thumb.ActualWidth && relatedThumb.Y >= 0 && relatedThumb.Y < Thumb.ActualHeight)
             {
-                QualaRen.Log("MouseOver Thumb!");
+                Logger.Log("MouseOver Thumb!");
                 ViewModel.ThumbImage = ObdeMexBarViewModel.THUMB_IMAGE_MOUSEOVER;
             }
             else
             {
-                QualaRen.Log("MouseLeave Thumb!");
+                Logger.Log("MouseLeave Thumb!");
                 ViewModel.ThumbImage = ObdeMexBarViewModel.THUMB_IMAGE_NORMAL;
             }
         }

@@ -125,7 +125,7 @@ namespace RECentral
 
         void slider_OnRightButtonClick(object sender, ValueChangedEvent e)
         {
-            QualaRen.Log("Right click value={0}", e.sliderValue.nValue);
+            Logger.Log("Right click value={0}", e.sliderValue.nValue);
         }
 
         public event EventHandler<ValueChangedEvent> OnValueChanged
@@ -146,7 +146,7 @@ namespace RECentral
         /// </summary>
         private void Thumb_MouseEnter(object sender, MouseEventArgs e)
         {
-            QualaRen.Log("+, LeftButton{0}", e.LeftButton);
+            Logger.Log("+, LeftButton{0}", e.LeftButton);
             try
             {
                 if (e.LeftButton == MouseButtonState.Pressed && e.MouseDevice.Captured == null)
@@ -158,7 +158,7 @@ namespace RECentral
             }
             catch (Exception ee)
             {
-                QualaRen.Log("error: {0}", ee);
+                Logger.Log("error: {0}", ee);
             }
         }
 
@@ -187,7 +187,7 @@ namespace RECentral
                 return;
             ViewModel.dScrollActualWidth = slider.GetScrollActualWidth();
             slider.Refresh();
-            QualaRen.Log("Scroll size changed, dScrollActualWidth={0}", ViewModel.dScrollActualWidth);            
+            Logger.Log("Scroll size changed, dScrollActualWidth={0}", ViewModel.dScrollActualWidth);            
         }
     }
 }

@@ -68,7 +68,7 @@ namespace TelreNor
         {
             // Both scroll viewers are positioned from ScrollBar_Scroll, so nothing else happens
             // here.
-            QualaRen.Log(" ");
+            Logger.Log(" ");
         }
 
         /// <summary>
@@ -77,19 +77,19 @@ namespace TelreNor
         /// </summary>
         private void Thumb_MouseEnter(object sender, MouseEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");
+            Logger.Log("Redirect mouse event");
             scrollableSlider.RaiseEvent(e);
         }
 
         private void Thumb_MouseLeave(object sender, MouseEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");
+            Logger.Log("Redirect mouse event");
             scrollableSlider.RaiseEvent(e);
         }
 
         private void Thumb_MouseMove(object sender, MouseEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");
+            Logger.Log("Redirect mouse event");
             scrollableSlider.RaiseEvent(e);
             // Marked handled so the move does not bubble further after being passed on.
             e.Handled = true;
@@ -97,26 +97,26 @@ namespace TelreNor
 
         private void Thumb_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");
+            Logger.Log("Redirect mouse event");
             scrollableSlider.RaiseEvent(e);
         }
 
         private void Thumb_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");            
+            Logger.Log("Redirect mouse event");            
             scrollableSlider.RaiseEvent(e);
             e.Handled = true;
         }
 
         private void Thumb_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            QualaRen.Log("Redirect mouse event");
+            Logger.Log("Redirect mouse event");
             scrollableSlider.RaiseEvent(e);
         }
 
         void scrollableSlider_OnRightButtonClick(object sender, ValueChangedEvent e)
         {
-            QualaRen.Log("e.nValue={0}", e.sliderValue.nValue);            
+            Logger.Log("e.nValue={0}", e.sliderValue.nValue);            
             ViewModel.AddOrRemoveMark(e.sliderValue);
         }
 
@@ -132,7 +132,7 @@ namespace TelreNor
             if (!this.IsVisible)
                 return;
             {
-                QualaRen.Log("[Refresh] bar.ActualWidth={0}, Maximum={1}", LiveEditingScrollbar.ActualWidth, LiveEditingScrollbar.Maximum);
+                Logger.Log("[Refresh] bar.ActualWidth={0}, Maximum={1}", LiveEditingScrollbar.ActualWidth, LiveEditingScrollbar.Maximum);
                 s_LiveEditingSliderBar = this;
                 ScrollBar_Scroll(null, null);
                 this.Dispatcher.BeginInvoke(
@@ -167,12 +167,12 @@ namespace TelreNor
         {
             ViewModel.dScrollActualWidth = LiveEditingScrollbar.ActualWidth;
             double nValue = LiveEditingScrollbar.Value;
-            QualaRen.Log("scroll to {0}", nValue);
+            Logger.Log("scroll to {0}", nValue);
             ViewModel.dScrollLeftValue = nValue;
             scrollableSlider.RefreshScrollViewer();
             scrollViewer_video.ScrollToHorizontalOffset(nValue);
             scrollViewer_mark.ScrollToHorizontalOffset(nValue);//Mark bar also need to scroll
-            QualaRen.Log("bar.ActualWidth={0}, Maximum={1}", LiveEditingScrollbar.ActualWidth, LiveEditingScrollbar.Maximum);
+            Logger.Log("bar.ActualWidth={0}, Maximum={1}", LiveEditingScrollbar.ActualWidth, LiveEditingScrollbar.Maximum);
         }
 
 		/// <summary>
@@ -181,7 +181,7 @@ namespace TelreNor
 		/// </summary>
 		private void FilmBlockBackground_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			QualaRen.Log("");
+			Logger.Log("");
 			FrameworkElement ui = sender as FrameworkElement;
 			SliderValue obj = (ui.DataContext as SliderValue);
 
@@ -193,7 +193,7 @@ namespace TelreNor
 
         private void MouseOverBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            QualaRen.Log("");
+            Logger.Log("");
             FrameworkElement ui = sender as FrameworkElement;
             SliderValue obj = (ui.DataContext as SliderValue);
             if (obj.FilmBlockBackgroundVisibility == Visibility.Hidden)

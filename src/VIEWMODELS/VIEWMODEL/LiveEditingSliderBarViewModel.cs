@@ -233,7 +233,7 @@ namespace VIEWMODELS.VIEWMODEL
                 }
                 catch (Exception exp)
                 {
-                    DorteRo.QualaRen.Log("error: {0}", exp);
+                    DorteRo.Logger.Log("error: {0}", exp);
                 }
                 finally
                 {

@@ -180,7 +180,7 @@ namespace VIEWMODELS.VIEWMODEL
                 // agree.
                 if (m_CurrentTimePosition != value)
                 {
-                    DorteRo.QualaRen.Log("Set CurrentTimePosition={0}", value);
+                    DorteRo.Logger.Log("Set CurrentTimePosition={0}", value);
                     m_CurrentTimePosition = value;
 
                     // At the default scale, 1:30 becomes 45 px.
@@ -204,7 +204,7 @@ namespace VIEWMODELS.VIEWMODEL
             set
             {
                 // Logged on every set, even when the path is unchanged.
-                DorteRo.QualaRen.Log("Set Thumb Path = {0}", value);
+                DorteRo.Logger.Log("Set Thumb Path = {0}", value);
 
                 if (m_strThumbImagePath != value)
                 {

@@ -49,7 +49,7 @@ namespace VIEWMODELS.VIEWMODEL
 
             set
             {
-                DorteRo.QualaRen.Log("Set CurrentTimePosition={0}", value);
+                DorteRo.Logger.Log("Set CurrentTimePosition={0}", value);
 
                 // 比錄製時間長時指定為錄製時間
                 if (value > Duration)
@@ -77,7 +77,7 @@ namespace VIEWMODELS.VIEWMODEL
             }
             set
             {
-                DorteRo.QualaRen.Log("Set Duration={0}", value);
+                DorteRo.Logger.Log("Set Duration={0}", value);
 
                 // 比最大時間長時指定為最大時間
                 if (value >= MaximumTime)
@@ -106,7 +106,7 @@ namespace VIEWMODELS.VIEWMODEL
             }
             set
             {
-                DorteRo.QualaRen.Log("Set MaximumTime={0}", value);
+                DorteRo.Logger.Log("Set MaximumTime={0}", value);
 
                 if (m_MaximumTime != value)
                 {

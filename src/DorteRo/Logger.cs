@@ -4,7 +4,7 @@ using System.IO;
 
 namespace DorteRo
 {
-    class QualaRen
+    class Logger
     {
         static private  object m_lock  = new Object();
         /// <summary>
