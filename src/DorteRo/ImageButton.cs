@@ -10,48 +10,36 @@ namespace DorteRo
     /// </summary>
     public class ImageButton : Button
     {
-        /// <summary>
-        /// Each callback casts its sender to ImageButton. The cast holds because the properties are
-        /// registered only on this type.
-        /// </summary>
         private static PropertyChangedCallback NormalImageSourceChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback OverImageSourceChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback PressImageSourceChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback DisableImageSourceChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback SelectedImageSourceChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback IconChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback bSelectedChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
         private static PropertyChangedCallback ContentMarginChanged = delegate(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            ImageButton button = (ImageButton)o;
         };
 
 

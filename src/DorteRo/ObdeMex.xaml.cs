@@ -134,12 +134,10 @@ namespace DorteRo
 
         private static PropertyChangedCallback RecordingPositionPropertyChangedCallback = (DependencyObject o, DependencyPropertyChangedEventArgs a) =>
         {
-            ObdeMex slider = (ObdeMex)o;
         };
 
         private static PropertyChangedCallback MarksPropertyChangedCallback = (DependencyObject o, DependencyPropertyChangedEventArgs a) =>
         {
-            ObdeMex slider = (ObdeMex)o;
         };
 
         /// <summary>
@@ -192,7 +190,7 @@ namespace DorteRo
             {
                 // Returns null when the DataContext is not this view model type, for example after
                 // being replaced from outside.
-                return DataContext != null ? DataContext as ObdeMexBarViewModel : null;
+                return DataContext as ObdeMexBarViewModel;
             }
             set
             {

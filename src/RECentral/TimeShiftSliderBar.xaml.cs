@@ -89,7 +89,6 @@ namespace RECentral
         public static readonly DependencyProperty MarksProperty = DependencyProperty.Register("Marks", typeof(ObservableCollection<TimeSpan>), typeof(TimeShiftSliderBar),
             new PropertyMetadata(default(ObservableCollection<TimeSpan>), (o, a) =>
             {
-                TimeShiftSliderBar ctrl = (TimeShiftSliderBar)o;
             }));
         /// <summary>
         /// The Value 

@@ -222,8 +222,7 @@ namespace VIEWMODELS.VIEWMODEL
                     // in list order.
                     if (nInsertIndex > 0)
                     {
-                        DorteRo.SliderValue relatedMark = m_Marks[nInsertIndex - 1];
-                        newMark.PreviousBlock = relatedMark;
+                        newMark.PreviousBlock = m_Marks[nInsertIndex - 1];
                     }
 
                     newMark.ParentViewModel = this;

@@ -347,11 +347,9 @@ namespace VIEWMODELS.VIEWMODEL
 
             set
             {
-                var recordStartTime = m_RecordStartTime;
-
                 // Nullable equality: two nulls are equal, so clearing an already null start time
                 // does nothing.
-                if (recordStartTime == value)
+                if (m_RecordStartTime == value)
                 {
                     return;
                 }
@@ -374,9 +372,7 @@ namespace VIEWMODELS.VIEWMODEL
         public virtual double TimeSpanToPixel(TimeSpan time)
         {
             // Fractional minutes are kept: 90 s gives 1.5 * 30 = 45 px.
-            double dPixel = time.TotalMinutes * PIXEL_PER_MINUTE;
-
-            return dPixel;
+            return time.TotalMinutes * PIXEL_PER_MINUTE;
         }
 
         /// <summary>
@@ -388,9 +384,7 @@ namespace VIEWMODELS.VIEWMODEL
         {
             // Whole seconds only, truncated: 45 px gives 90 s, and 30.9 px gives 61.8, which
             // becomes 61 s. Each pixel is 2 s at this scale.
-            TimeSpan time = TimeSpan.FromSeconds((int)(dPixel * 60 / PIXEL_PER_MINUTE));
-
-            return time;
+            return TimeSpan.FromSeconds((int)(dPixel * 60 / PIXEL_PER_MINUTE));
         }
 
         /// <summary>
@@ -400,9 +394,7 @@ namespace VIEWMODELS.VIEWMODEL
         {
             get
             {
-                double dValueToReturn = m_dValue;
-
-                return dValueToReturn;
+                return m_dValue;
             }
 
             set

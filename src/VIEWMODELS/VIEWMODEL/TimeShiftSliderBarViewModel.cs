@@ -181,11 +181,9 @@ namespace VIEWMODELS.VIEWMODEL
             }
 
             // 若為一頁顯示， 1 單位像素代表最大時間÷拖曳條寬度
-            double dValue = this.dScrollActualWidth / MaximumTime.TotalSeconds;
+            double dPixelPerSecond = this.dScrollActualWidth / MaximumTime.TotalSeconds;
 
-            double dPixel = time.TotalSeconds * dValue;
-
-            return dPixel;
+            return time.TotalSeconds * dPixelPerSecond;
         }
 
         public override TimeSpan PixelToTimeSpan(double dPixel)
@@ -196,12 +194,10 @@ namespace VIEWMODELS.VIEWMODEL
             }
 
             // 若為一頁顯示， 1 單位像素代表最大時間÷拖曳條寬度
-            double dValue = this.dScrollActualWidth / MaximumTime.TotalSeconds;
+            double dPixelPerSecond = this.dScrollActualWidth / MaximumTime.TotalSeconds;
 
             // 為避免 slider 在最後一格無法取得 TimeSpan ，將取得的值無條件進位
-            TimeSpan time = TimeSpan.FromSeconds((int)Math.Ceiling(dPixel / dValue));
-
-            return time;
+            return TimeSpan.FromSeconds((int)Math.Ceiling(dPixel / dPixelPerSecond));
         }
     }
 }
