@@ -175,7 +175,7 @@ namespace DorteRo
             
         }
         /// <summary>
-        /// The finalizer only stops the hover worker; Unloaded does not stop it.
+        /// The finalizer stops the hover worker too, for a control that is never unloaded.
         /// </summary>
         ~ObdeMex()
         {
@@ -342,7 +342,7 @@ namespace DorteRo
 
         }
 
-        private void FireThubnailPositionChanged(double dValue, bool bVisible)
+        private void FireThumbnailPositionChanged(double dValue, bool bVisible)
         {
             ThumbnailPositionChangedEvent e = new ThumbnailPositionChangedEvent();
             e.sliderValue.sliderViewModel = ViewModel;
@@ -451,7 +451,7 @@ namespace DorteRo
                 // Set limit mouse move events to once/200ms
                 bUpdateThumbWndContent = false;
 
-                FireThubnailPositionChanged(GetValue(mousePoint), true);
+                FireThumbnailPositionChanged(GetValue(mousePoint), true);
             }
 
             try
@@ -543,7 +543,7 @@ namespace DorteRo
                 }
 
                 // Listeners get bVisible false with value 0; the position carries no meaning here.
-                FireThubnailPositionChanged(0, false);
+                FireThumbnailPositionChanged(0, false);
             }
         }
 
@@ -703,7 +703,7 @@ namespace DorteRo
                                             // Reports the time under the last clamped pointer
                                             // position, so listeners can load the preview for that
                                             // frame.
-                                            FireThubnailPositionChanged(GetValue(new Point(ViewModel.ThumbnailPosition.Left, 0)), true);
+                                            FireThumbnailPositionChanged(GetValue(new Point(ViewModel.ThumbnailPosition.Left, 0)), true);
                                         }
                                     }
                                     catch (Exception)

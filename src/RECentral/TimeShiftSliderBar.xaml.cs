@@ -50,7 +50,7 @@ namespace RECentral
             set { SetValue(CurrentPositionProperty, value); }
         }
         /// <summary>
-        /// RecordTimePosition property.
+        /// RecordingPosition property.
         /// </summary>
         public static readonly DependencyProperty RecordingPositionProperty = DependencyProperty.Register("RecordingPosition", typeof(TimeSpan), typeof(TimeShiftSliderBar),
             new PropertyMetadata(default(TimeSpan), (o, a) =>

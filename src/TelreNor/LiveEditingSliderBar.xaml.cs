@@ -228,7 +228,7 @@ namespace TelreNor
         /// <summary>
         /// Releases the thumbnail window tied to the slider when the control leaves the tree.
         /// </summary>
-        private void UnloadedEvent(object sender, RoutedEventArgs e)
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             scrollableSlider.ThumbnailComponent = null;
             scrollableSlider.DestoryTuhmbnailWnd();

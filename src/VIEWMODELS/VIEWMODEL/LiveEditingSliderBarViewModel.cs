@@ -168,7 +168,7 @@ namespace VIEWMODELS.VIEWMODEL
                             // 若時段過短，可視為誤操作，刪除
 
                             // 備份已存在標記
-                            DorteRo.SliderValue disapperMark = Marks[i];
+                            DorteRo.SliderValue removedMark = Marks[i];
 
                             // 刪除標記
                             Marks.RemoveAt(i);
@@ -181,7 +181,7 @@ namespace VIEWMODELS.VIEWMODEL
                                 DorteRo.SliderValue currentMark = Marks[i];
 
                                 // 還原已經刪除的區塊的背景狀態
-                                if (disapperMark.FilmBlockBackgroundVisibility == Visibility.Visible)
+                                if (removedMark.FilmBlockBackgroundVisibility == Visibility.Visible)
                                 {
                                     currentMark.FilmBlockBackgroundVisibility = Visibility.Visible;
                                 }
